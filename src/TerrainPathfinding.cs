@@ -274,7 +274,7 @@ namespace SeltaVel.Pathfinding
                 }
 
                 Iterate();
-                if (_completion.GetStatus() != PathfindCompletionStatus.InProgress)
+                if (_completion.GetStatus() != PathfindCompletionStatus.Continue)
                 {
                     if (P.Active) AbstractModule<TerrainPathfindingProfile>.Instance.Iteration.Finish();
                     break;
