@@ -622,7 +622,7 @@ namespace SeltaVel.Pathfinding
                     }
                 }
 
-                RequestPool.CopyOfCurrent.NodeManager.ReverseAndFinalise(RequestPool.CopyOfCurrent, didntReachGoal);
+                RequestPool.CopyOfCurrent.NodeManager.ReverseAndFinalise(RequestPool.CopyOfCurrent, !didntReachGoal);
                 if (RequestPool.CopyOfCurrent.NodeManager.NodeList.Count >= 2)
                 {
                     // The start node takes its reverse flag from the second node, since the
