@@ -40,12 +40,7 @@ namespace SeltaVel.Pathfinding.Example
             coords.Finished();
             TerrainPathfinding.Instance.AddRequest(shipRequest);
 
-            // A 10 by 10 deck standing on the island, split by a wall with a doorway at x = 7.
-            var deck = new BlockConstruct { Position = new UnityEngine.Vector3(0f, 5f, 0f) };
-            deck.Fill(0, 9, -1, -1, 0, 9);
-            deck.Fill(0, 9, 0, 1, 5, 5);
-            deck.Solid.Remove((7, 0, 5));
-            deck.Solid.Remove((7, 1, 5));
+            BlockConstruct deck = BuildDeck();
             var citizen = new NavAgent("citizen", new TeamReturnConstant(new ObjectId(1)));
             var walk = new CitizenPathfindingRequest(citizen)
             {
@@ -93,6 +88,19 @@ namespace SeltaVel.Pathfinding.Example
                 Console.WriteLine($"  {profile.Grouping.Name} / {profile.Name}: {profile.Count} runs, {profile.TotalMilliseconds:0.###} ms");
             }
             return 0;
+        }
+
+        /// <summary>
+        /// A 10 by 10 deck standing on the island, split at z = 5 by a wall with a doorway at x = 7.
+        /// </summary>
+        public static BlockConstruct BuildDeck()
+        {
+            var deck = new BlockConstruct { Position = new UnityEngine.Vector3(0f, 5f, 0f) };
+            deck.Fill(0, 9, -1, -1, 0, 9);
+            deck.Fill(0, 9, 0, 1, 5, 5);
+            deck.Solid.Remove((7, 0, 5));
+            deck.Solid.Remove((7, 1, 5));
+            return deck;
         }
 
         private static bool HasResult<TNode, TRequest>(NodeManager<TNode, TRequest> manager) where TRequest : IPathfindingRequest
