@@ -154,7 +154,10 @@ namespace SeltaVel.Pathfinding.Tests
             var owner = new object();
             CitizenPathfindingRequest first = Walk(deck, new Vector3(1f, 0f, 1f), deck, new Vector3(5f, 0f, 5f), owner);
             CitizenPathfindingRequest second = Walk(deck, new Vector3(1f, 0f, 1f), deck, new Vector3(8f, 0f, 8f), owner);
-            Run(first, second);
+            // Nothing stands under this finish, so the search runs for several ticks while the
+            // other two wait.
+            CitizenPathfindingRequest busy = Walk(deck, new Vector3(1f, 0f, 1f), deck, new Vector3(5f, 9f, 5f));
+            Run(busy, first, second);
 
             Assert.True(first.NodeManager.PathfindingReachedGoal);
             Assert.Null(second.NodeManager.RequestCalculated);
