@@ -6,7 +6,6 @@ using SeltaVel.Core.Timing;
 using SeltaVel.Core.UniverseRepresentation.Positioning.Frames;
 using SeltaVel.Pathfinding.Agents;
 using SeltaVel.Pathfinding.Example;
-using SeltaVel.Pathfinding.Grids;
 using SeltaVel.Pathfinding.Nodes;
 using SeltaVel.Pathfinding.Requests;
 using SeltaVel.Pathfinding.Requests.NodeManagers;
