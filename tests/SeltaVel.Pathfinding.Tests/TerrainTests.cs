@@ -108,7 +108,7 @@ namespace SeltaVel.Pathfinding.Tests
         }
 
         [Fact]
-        public void RequestsWithoutGoalAgentOrOwnTurnAreDroppedAndTheQueueGoesOn()
+        public void RequestsWithoutGoalOrAgentAndRepeatsOfAQueuedOwnerAreDropped()
         {
             UniversalFrame frame = Game.NewFrame(new IslandTerrain { IslandRadius = -1f });
             NavAgent agent = Agent("ship");
