@@ -32,12 +32,7 @@ namespace SeltaVel.Pathfinding.Example
             profiles.AddModule(new TerrainPathfindingProfile());
 
             var ship = new NavAgent("ship", new TeamReturnConstant(new ObjectId(1)));
-            var shipRequest = new TerrainPathfindRequest(ship);
-            shipRequest.SetAgent(ship);
-            shipRequest.SetKeyParameters(10f, 3f, -10000f, -10000f, new UnityEngine.Vector3(1f, 0f, 0f), true, 90f, CollisionAvoidType.GoThrough);
-            ICoordSetter coords = shipRequest.CreateCoordSet(frame, new UnityEngine.Vector3(-400f, 0f, 0f));
-            coords.SetOneWorldB(new UnityEngine.Vector3(400f, 0f, 0f), 1f);
-            coords.Finished();
+            TerrainPathfindRequest shipRequest = Ship(frame, ship, new UnityEngine.Vector3(-400f, 0f, 0f), new UnityEngine.Vector3(1f, 0f, 0f), new UnityEngine.Vector3(400f, 0f, 0f), CollisionAvoidType.GoThrough);
             TerrainPathfinding.Instance.AddRequest(shipRequest);
 
             BlockConstruct deck = BuildDeck();
@@ -88,6 +83,20 @@ namespace SeltaVel.Pathfinding.Example
                 Console.WriteLine($"  {profile.Grouping.Name} / {profile.Name}: {profile.Count} runs, {profile.TotalMilliseconds:0.###} ms");
             }
             return 0;
+        }
+
+        /// <summary>
+        /// A ship needing a depth of 3 and taking three-cell steps, at 10 units a second.
+        /// </summary>
+        public static TerrainPathfindRequest Ship(UniversalFrame frame, NavAgent agent, UnityEngine.Vector3 from, UnityEngine.Vector3 heading, UnityEngine.Vector3 to, CollisionAvoidType avoid = CollisionAvoidType.None, bool allowUpwind = true)
+        {
+            var request = new TerrainPathfindRequest(agent);
+            request.SetAgent(agent);
+            request.SetKeyParameters(10f, 3f, -10000f, -10000f, heading, allowUpwind, 90f, avoid);
+            ICoordSetter coords = request.CreateCoordSet(frame, from);
+            coords.SetOneWorldB(to, 1f);
+            coords.Finished();
+            return request;
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace SeltaVel.Pathfinding.Tests
 
         private static List<(double, double)> Crossing(UniversalFrame frame, NavAgent agent, CollisionAvoidType avoid)
         {
-            TerrainPathfindRequest request = Game.Ship(frame, agent, new Vector3(-300f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(300f, 0f, 0f), avoid);
+            TerrainPathfindRequest request = Program.Ship(frame, agent, new Vector3(-300f, 0f, 0f), new Vector3(1f, 0f, 0f), new Vector3(300f, 0f, 0f), avoid);
             Game.Run(request);
             Assert.True(request.NodeManager.PathfindingReachedGoal);
             // Withdraws this crossing's own trail, so each crossing meets only A's.
@@ -36,7 +36,7 @@ namespace SeltaVel.Pathfinding.Tests
             UniversalFrame frame = Game.NewFrame(new IslandTerrain { IslandRadius = -1f });
             NavAgent a = Agent("a", 1);
             NavAgent b = Agent("b", 1);
-            Game.Run(Game.Ship(frame, a, new Vector3(0f, 0f, -300f), new Vector3(0f, 0f, 1f), new Vector3(0f, 0f, 300f)));
+            Game.Run(Program.Ship(frame, a, new Vector3(0f, 0f, -300f), new Vector3(0f, 0f, 1f), new Vector3(0f, 0f, 300f)));
 
             // A passes the origin 30 s after the start, as B will.
             PathfindingFrameData data = PathfindingGridManager.Instance.GetData(frame);

@@ -1,11 +1,9 @@
 using System;
 using System.Threading;
-using SeltaVel.Core.Enumerations;
 using SeltaVel.Core.Timing;
 using SeltaVel.Core.Types;
 using SeltaVel.Core.UniverseRepresentation.Positioning.Frames;
 using SeltaVel.Core.UniverseRepresentation.Positioning.Frames.Points;
-using SeltaVel.Pathfinding.Agents;
 using SeltaVel.Pathfinding.Grids;
 using SeltaVel.Pathfinding.Requests;
 using UnityEngine;
@@ -35,20 +33,6 @@ namespace SeltaVel.Pathfinding.Tests
                 GameEvents.PrePreFixedUpdateEvent.Raise(null);
                 Thread.Sleep(1);
             }
-        }
-
-        /// <summary>
-        /// A ship needing a depth of 3 and taking three-cell steps, at 10 units a second.
-        /// </summary>
-        public static TerrainPathfindRequest Ship(UniversalFrame frame, NavAgent agent, Vector3 from, Vector3 heading, Vector3 to, CollisionAvoidType avoid = CollisionAvoidType.None, bool allowUpwind = true)
-        {
-            var request = new TerrainPathfindRequest(agent);
-            request.SetAgent(agent);
-            request.SetKeyParameters(10f, 3f, -10000f, -10000f, heading, allowUpwind, 90f, avoid);
-            ICoordSetter coords = request.CreateCoordSet(frame, from);
-            coords.SetOneWorldB(to, 1f);
-            coords.Finished();
-            return request;
         }
 
         public static void Run(TerrainPathfindRequest request)

@@ -28,7 +28,7 @@ namespace SeltaVel.Pathfinding.Tests
         {
             var terrain = new IslandTerrain();
             UniversalFrame frame = Game.NewFrame(terrain);
-            TerrainPathfindRequest ship = Game.Ship(frame, Agent("ship"), new Vector3(-400f, 0f, 0f), East, new Vector3(400f, 0f, 0f));
+            TerrainPathfindRequest ship = Program.Ship(frame, Agent("ship"), new Vector3(-400f, 0f, 0f), East, new Vector3(400f, 0f, 0f));
             Game.Run(ship);
 
             Assert.True(ship.NodeManager.PathfindingReachedGoal);
@@ -48,7 +48,7 @@ namespace SeltaVel.Pathfinding.Tests
         {
             var terrain = new IslandTerrain { IslandRadius = 450f, HillRadius = 100f };
             UniversalFrame frame = Game.NewFrame(terrain);
-            TerrainPathfindRequest car = Game.Ship(frame, Agent("car"), new Vector3(-250f, 0f, 0f), East, new Vector3(250f, 0f, 0f));
+            TerrainPathfindRequest car = Program.Ship(frame, Agent("car"), new Vector3(-250f, 0f, 0f), East, new Vector3(250f, 0f, 0f));
             car.SetKeyParameters(10f, -10000f, 0f, 20f, East, true, 90f, CollisionAvoidType.None);
             Game.Run(car);
 
@@ -60,7 +60,7 @@ namespace SeltaVel.Pathfinding.Tests
         public void WithoutUpwindNoStepGoesStraightTowardMinusY()
         {
             UniversalFrame frame = Game.NewFrame(new IslandTerrain { IslandRadius = -1f });
-            TerrainPathfindRequest ship = Game.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 300f), East, new Vector3(0f, 0f, -300f), allowUpwind: false);
+            TerrainPathfindRequest ship = Program.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 300f), East, new Vector3(0f, 0f, -300f), allowUpwind: false);
             Game.Run(ship);
 
             Assert.True(ship.NodeManager.NodeCount > 2);
@@ -71,7 +71,7 @@ namespace SeltaVel.Pathfinding.Tests
         public void ReversingShipBacksToAGoalJustBehind()
         {
             UniversalFrame frame = Game.NewFrame(new IslandTerrain { IslandRadius = -1f });
-            TerrainPathfindRequest ship = Game.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(-90f, 0f, 0f));
+            TerrainPathfindRequest ship = Program.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(-90f, 0f, 0f));
             ship.SetReversingParameters(true, false);
             Game.Run(ship);
 
@@ -84,7 +84,7 @@ namespace SeltaVel.Pathfinding.Tests
         public void OfTwoEquallyWeightedGoalsTheRouteEndsAtTheNearer()
         {
             UniversalFrame frame = Game.NewFrame(new IslandTerrain { IslandRadius = -1f });
-            TerrainPathfindRequest ship = Game.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(0f, 0f, 600f));
+            TerrainPathfindRequest ship = Program.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(0f, 0f, 600f));
             ICoordSetter goals = ship.CreateCoordSet(frame, new Vector3(0f, 0f, 0f));
             goals.AddWorldB(new Vector3(0f, 0f, 600f), 1f);
             goals.AddWorldB(new Vector3(-300f, 0f, 0f), 1f);
@@ -99,7 +99,7 @@ namespace SeltaVel.Pathfinding.Tests
         public void UnreachableGoalGivesAPartialRoute()
         {
             UniversalFrame frame = Game.NewFrame(new IslandTerrain());
-            TerrainPathfindRequest ship = Game.Ship(frame, Agent("ship"), new Vector3(-400f, 0f, 0f), East, new Vector3(0f, 0f, 0f));
+            TerrainPathfindRequest ship = Program.Ship(frame, Agent("ship"), new Vector3(-400f, 0f, 0f), East, new Vector3(0f, 0f, 0f));
             Game.Run(ship);
 
             Assert.NotEmpty(ship.NodeManager.NodeList);
@@ -119,8 +119,8 @@ namespace SeltaVel.Pathfinding.Tests
             ICoordSetter coords = noAgent.CreateCoordSet(frame, new Vector3(0f, 0f, 0f));
             coords.SetOneWorldB(new Vector3(100f, 0f, 0f), 1f);
             coords.Finished();
-            TerrainPathfindRequest first = Game.Ship(frame, agent, new Vector3(0f, 0f, 0f), East, new Vector3(100f, 0f, 0f));
-            TerrainPathfindRequest second = Game.Ship(frame, agent, new Vector3(0f, 0f, 0f), East, new Vector3(200f, 0f, 0f));
+            TerrainPathfindRequest first = Program.Ship(frame, agent, new Vector3(0f, 0f, 0f), East, new Vector3(100f, 0f, 0f));
+            TerrainPathfindRequest second = Program.Ship(frame, agent, new Vector3(0f, 0f, 0f), East, new Vector3(200f, 0f, 0f));
 
             TerrainPathfinding.Instance.AddRequest(noGoal);
             TerrainPathfinding.Instance.AddRequest(noAgent);
@@ -137,7 +137,7 @@ namespace SeltaVel.Pathfinding.Tests
         public void SceneChangeClearsTheQueue()
         {
             UniversalFrame frame = Game.NewFrame(new IslandTerrain { IslandRadius = -1f });
-            TerrainPathfindRequest ship = Game.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(100f, 0f, 0f));
+            TerrainPathfindRequest ship = Program.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(100f, 0f, 0f));
             TerrainPathfinding.Instance.AddRequest(ship);
             GameEvents.SceneChange.Raise();
             Game.TickUntil(TerrainPathfinding.Instance.Testing_ReleaseWaitHandleUntilDone);
@@ -153,7 +153,7 @@ namespace SeltaVel.Pathfinding.Tests
             try
             {
                 UniversalFrame frame = Game.NewFrame(new IslandTerrain { IslandRadius = -1f });
-                TerrainPathfindRequest ship = Game.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(300f, 0f, 0f));
+                TerrainPathfindRequest ship = Program.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(300f, 0f, 0f));
                 TerrainPathfinding.Instance.AddRequest(ship);
                 for (int tick = 0; tick < 10 && ship.NodeManager.RequestCalculated == null; tick++)
                 {
@@ -178,7 +178,7 @@ namespace SeltaVel.Pathfinding.Tests
             P.Active = true;
             try
             {
-                Game.Run(Game.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(300f, 0f, 0f)));
+                Game.Run(Program.Ship(frame, Agent("ship"), new Vector3(0f, 0f, 0f), East, new Vector3(300f, 0f, 0f)));
             }
             finally
             {
