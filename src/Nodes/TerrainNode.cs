@@ -68,13 +68,15 @@ namespace SeltaVel.Pathfinding.Nodes
         }
         
         /// <summary>
-        /// Start node. TotalCostSoFar isn't set here, so a recycled node keeps its previous cost.
+        /// Start node, with no distance or cost so far.
         /// </summary>
         public void Setup(PathfindingGridNode gridNode, int H, Vector2i direction, int iteration)
         {
             Parent =null;
             
             TotalDistanceSoFar = 0;
+
+            TotalCostSoFar = 0;
 
             Heuristic = H;
 

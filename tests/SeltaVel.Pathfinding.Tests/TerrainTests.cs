@@ -3,9 +3,11 @@ using SeltaVel.Core.Enumerations;
 using SeltaVel.Core.Id;
 using SeltaVel.Core.Returns.Teams;
 using SeltaVel.Core.Timing;
+using SeltaVel.Core.Types;
 using SeltaVel.Core.UniverseRepresentation.Positioning.Frames;
 using SeltaVel.Pathfinding.Agents;
 using SeltaVel.Pathfinding.Example;
+using SeltaVel.Pathfinding.Grids;
 using SeltaVel.Pathfinding.Nodes;
 using SeltaVel.Pathfinding.Requests;
 using SeltaVel.Pathfinding.Requests.NodeManagers;
@@ -41,6 +43,20 @@ namespace SeltaVel.Pathfinding.Tests
             moved.SetOneWorldB(new Vector3(400f, 0f, 20f), 1f);
             moved.Finished();
             Assert.Equal(PathValidity.Invalid, ship.NodeManager.IsSolutionStillValid(ship));
+        }
+
+        [Fact]
+        public void ARecycledNodeSetUpAsTheStartHasNoCostSoFar()
+        {
+            PathfindingFrameData data = PathfindingGridManager.Instance.GetData(Game.NewFrame(new IslandTerrain()));
+            var start = new TerrainNode();
+            start.Setup(data.GetNode(0, 0), 0, new Vector2i(1, 0), 1);
+            var node = new TerrainNode();
+            node.Setup(data.GetNode(1, 0), 10, 10, 0, start, new Vector2i(1, 0), 1);
+
+            node.Recycle();
+            node.Setup(data.GetNode(0, 0), 0, new Vector2i(1, 0), 2);
+            Assert.Equal(0, node.TotalCostSoFar);
         }
 
         [Fact]
