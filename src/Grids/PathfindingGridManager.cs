@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.Threading;
 using SeltaVel.Core.UniverseRepresentation.Positioning.Frames;
 using UnityEngine;
 
@@ -47,7 +48,7 @@ namespace SeltaVel.Pathfinding.Grids
 			{
 				if (_framelessSet == null)
 				{
-					_framelessSet = new PathfindingFrameData(null, AltitudeFinder);
+					Interlocked.CompareExchange(ref _framelessSet, new PathfindingFrameData(null, AltitudeFinder), null);
 				}
 				return _framelessSet;
 			}
@@ -57,8 +58,7 @@ namespace SeltaVel.Pathfinding.Grids
 				return pathfindingFrameData;
 			}
 			pathfindingFrameData = new PathfindingFrameData(frame, AltitudeFinder);
-			_dictionary[frame] = pathfindingFrameData;
-			return pathfindingFrameData;
+			return _dictionary.GetOrAdd(frame, pathfindingFrameData);
 		}
 
 		private static PathfindingGridManager _instance;
