@@ -34,7 +34,7 @@ namespace SeltaVel.Pathfinding.Internal
 	/// Kept sorted with the largest estimate at index 0 and the best at the end, so PopBest removes
 	/// from the tail cheaply.
 	/// </summary>
-	public class _OpenNodeList<T, TCost> : OpenNodeListAbstract<T> where T : IPathfindNodeCosts<TCost> where TCost : IComparable<TCost>
+	public class SortedOpenNodeList<T, TCost> : OpenNodeListAbstract<T> where T : IPathfindNodeCosts<TCost> where TCost : IComparable<TCost>
 	{
 		public override int Count
 		{
@@ -56,14 +56,14 @@ namespace SeltaVel.Pathfinding.Internal
 
 		public override void AddNewOpenNode(T node)
 		{
-			bool flag = false;
+			bool inserted = false;
 			for (int i = Count - 1; i >= 0; i--)
 			{
 				// Scanning from the tail, the new node goes just after the first entry with a
 				// larger estimate.
 				if (_list[i].TotalEstimateToComplete.CompareTo(node.TotalEstimateToComplete) > 0)
 				{
-					flag = true;
+					inserted = true;
 					_list.Insert(i + 1, node);
 					break;
 				}
@@ -71,12 +71,12 @@ namespace SeltaVel.Pathfinding.Internal
 				// ties the node with the most steps pops first.
 				if (_list[i].TotalEstimateToComplete.CompareTo(node.TotalEstimateToComplete) == 0 && _list[i].StepsInChain <= node.StepsInChain)
 				{
-					flag = true;
+					inserted = true;
 					_list.Insert(i + 1, node);
 					break;
 				}
 			}
-			if (!flag)
+			if (!inserted)
 			{
 				// No entry is worse, so the new node goes to the front and is popped last.
 				_list.Insert(0, node);
