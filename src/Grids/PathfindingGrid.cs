@@ -20,18 +20,16 @@ namespace SeltaVel.Pathfinding.Grids
 		{
 			// Clamps to the array edges, and the offset is rebuilt from the clamped slot so a new
 			// node records where it really sits.
-			int num = x + PathfindingFrameData.Grid0Offset;
-			int num2 = y + PathfindingFrameData.Grid0Offset;
-			num = Clamping.Clamp(num, 0, PathfindingFrameData.GridResolution - 1);
-			num2 = Clamping.Clamp(num2, 0, PathfindingFrameData.GridResolution - 1);
-			x = num - PathfindingFrameData.Grid0Offset;
-			y = num2 - PathfindingFrameData.Grid0Offset;
-			PathfindingGridNode pathfindingGridNode = this.Nodes[num, num2];
+			int slotX = x + PathfindingFrameData.Grid0Offset;
+			int slotY = y + PathfindingFrameData.Grid0Offset;
+			slotX = Clamping.Clamp(slotX, 0, PathfindingFrameData.GridResolution - 1);
+			slotY = Clamping.Clamp(slotY, 0, PathfindingFrameData.GridResolution - 1);
+			x = slotX - PathfindingFrameData.Grid0Offset;
+			y = slotY - PathfindingFrameData.Grid0Offset;
+			PathfindingGridNode pathfindingGridNode = this.Nodes[slotX, slotY];
 			if (pathfindingGridNode == null)
 			{
-				PathfindingGridNode pathfindingGridNode2;
-				this.Nodes[num, num2] = (pathfindingGridNode2 = new PathfindingGridNode(this.X, this.Y, x, y, frame, finder));
-				pathfindingGridNode = pathfindingGridNode2;
+				pathfindingGridNode = this.Nodes[slotX, slotY] = new PathfindingGridNode(this.X, this.Y, x, y, frame, finder);
 			}
 			return pathfindingGridNode;
 		}
