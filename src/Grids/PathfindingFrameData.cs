@@ -50,7 +50,7 @@ namespace SeltaVel.Pathfinding.Grids
 		/// <summary>
 		/// Width of one cell: 1000 / 100 = 10 world units.
 		/// </summary>
-		public static float GridSampleSize { get; private set; } = PathfindingFrameData.GridSize / (float)PathfindingFrameData.GridResolution;
+		public static float GridSampleSize { get; private set; } = PathfindingFrameData.GridSize / PathfindingFrameData.GridResolution;
 
 		/// <summary>
 		/// Minor indices run from -50 to 49; adding this offset maps them to array slots 0 to 99.
@@ -113,23 +113,23 @@ namespace SeltaVel.Pathfinding.Grids
 		{
 			// Splits a total cell index into block and offset; for example, 149 gives block 1 and
 			// offset 49.
-			int num = Mathf.RoundToInt((float)totalX / (float)PathfindingFrameData.GridResolution);
-			int num2 = Mathf.RoundToInt((float)totalY / (float)PathfindingFrameData.GridResolution);
-			int num3 = totalX - num * PathfindingFrameData.GridResolution;
-			int num4 = totalY - num2 * PathfindingFrameData.GridResolution;
+			int majorX = Mathf.RoundToInt((float)totalX / PathfindingFrameData.GridResolution);
+			int majorY = Mathf.RoundToInt((float)totalY / PathfindingFrameData.GridResolution);
+			int minorX = totalX - majorX * PathfindingFrameData.GridResolution;
+			int minorY = totalY - majorY * PathfindingFrameData.GridResolution;
 			// Mathf.RoundToInt rounds halves to even, so an offset of +50 can come out; it is
 			// moved to -50 of the next block, for example 150 becomes block 2, offset -50.
-			if (num3 == PathfindingFrameData.GridResolution / 2)
+			if (minorX == PathfindingFrameData.Grid0Offset)
 			{
-				num++;
-				num3 = -PathfindingFrameData.GridResolution / 2;
+				majorX++;
+				minorX = -PathfindingFrameData.Grid0Offset;
 			}
-			if (num4 == PathfindingFrameData.GridResolution / 2)
+			if (minorY == PathfindingFrameData.Grid0Offset)
 			{
-				num2++;
-				num4 = -PathfindingFrameData.GridResolution / 2;
+				majorY++;
+				minorY = -PathfindingFrameData.Grid0Offset;
 			}
-			return new GridCoord(num, num2, num3, num4);
+			return new GridCoord(majorX, majorY, minorX, minorY);
 		}
 
 		public void SetNavSolutionForInert(Vector3 worldPos, NavSolution solution, float worldx, float worldy, float eta)
@@ -153,9 +153,9 @@ namespace SeltaVel.Pathfinding.Grids
 				{
 					// Keys cells for the hashing set so overlapping stamps write each cell once;
 					// unique only while |j| stays under 12500.
-					int num = i * 25000 + j;
+					int cellKey = i * 25000 + j;
 					// A null set stamps every cell in the square, repeats included.
-					if (hashingSet == null || hashingSet.Add(num))
+					if (hashingSet == null || hashingSet.Add(cellKey))
 					{
 						PathfindingGridNode node = GetNode(i, j);
 						lock (_lockForNavInterference)
@@ -169,31 +169,31 @@ namespace SeltaVel.Pathfinding.Grids
 
 		public void SetNavSolutionBetweenTwoPoints(HashSet<int> hashingSet, int totalX_A, int totalY_A, int totalX_B, int totalY_B, NavSolution S, int radiusx, int radiusy, float etaA, float etaB)
 		{
-			float num = (float)(totalX_B - totalX_A);
-			float num2 = (float)(totalY_B - totalY_A);
-			float num3 = etaB - etaA;
+			float dx = totalX_B - totalX_A;
+			float dy = totalY_B - totalY_A;
+			float dEta = etaB - etaA;
 			// Walks in steps of at most one cell on the longer axis and blends ETA linearly; the
 			// end point B itself is not stamped.
-			float num4 = Mathf.Max(Mathf.Abs(num), Mathf.Abs(num2));
-			float num5 = num / num4;
-			float num6 = num2 / num4;
-			float num7 = num3 / num4;
-			float num8 = (float)totalX_A;
-			float num9 = (float)totalY_A;
-			float num10 = etaA;
+			float steps = Mathf.Max(Mathf.Abs(dx), Mathf.Abs(dy));
+			float stepX = dx / steps;
+			float stepY = dy / steps;
+			float stepEta = dEta / steps;
+			float x = totalX_A;
+			float y = totalY_A;
+			float eta = etaA;
 			// When A equals B the step count is zero and nothing is stamped.
-			for (int i = 0; i < num4; i++)
+			for (int i = 0; i < steps; i++)
 			{
-				SetNavSolution(hashingSet, Rounding.FloatToInt(num8), Rounding.FloatToInt(num9), S, radiusx, radiusy, num10);
-				num8 += num5;
-				num9 += num6;
-				num10 += num7;
+				SetNavSolution(hashingSet, Rounding.FloatToInt(x), Rounding.FloatToInt(y), S, radiusx, radiusy, eta);
+				x += stepX;
+				y += stepY;
+				eta += stepEta;
 			}
 		}
 
 		public int DetermineNavInterference(PathfindingGridNode GN, float ETA, Vector2i direction, int stepSize, object identifier, bool onlyAvoidFriendlies, ObjectId team)
 		{
-			int num = 0;
+			int interference = 0;
 			for (int i = 0; i < stepSize; i++)
 			{
 				// Samples stepSize cells backward from GN against the travel direction and sums
@@ -201,31 +201,31 @@ namespace SeltaVel.Pathfinding.Grids
 				PathfindingGridNode node = GetNode(GN.TotalGridX - direction.x * i, GN.TotalGridY - direction.y * i);
 				lock (_lockForNavInterference)
 				{
-					num += node.DetermineNavInterference(ETA, identifier, onlyAvoidFriendlies, team, direction);
+					interference += node.DetermineNavInterference(ETA, identifier, onlyAvoidFriendlies, team, direction);
 				}
 			}
-			return num;
+			return interference;
 		}
 
 		public GridCoord WorldPositionToPathfindingGridCoordinatAndGridIndex(Vector3 worldPosition)
 		{
-			int num = Mathf.RoundToInt(worldPosition.x / PathfindingFrameData.GridSize);
-			int num2 = Mathf.RoundToInt(worldPosition.z / PathfindingFrameData.GridSize);
+			int majorX = Mathf.RoundToInt(worldPosition.x / PathfindingFrameData.GridSize);
+			int majorY = Mathf.RoundToInt(worldPosition.z / PathfindingFrameData.GridSize);
 			// The offset is measured in cells within the block; for example, x = 1234 gives block
 			// 1, offset round(23.4) = 23.
-			int num3 = Mathf.RoundToInt((worldPosition.x - (float)num * PathfindingFrameData.GridSize) / PathfindingFrameData.GridSize * (float)PathfindingFrameData.GridResolution);
-			int num4 = Mathf.RoundToInt((worldPosition.z - (float)num2 * PathfindingFrameData.GridSize) / PathfindingFrameData.GridSize * (float)PathfindingFrameData.GridResolution);
-			if (num3 == PathfindingFrameData.GridResolution / 2)
+			int minorX = Mathf.RoundToInt((worldPosition.x - majorX * PathfindingFrameData.GridSize) / PathfindingFrameData.GridSize * PathfindingFrameData.GridResolution);
+			int minorY = Mathf.RoundToInt((worldPosition.z - majorY * PathfindingFrameData.GridSize) / PathfindingFrameData.GridSize * PathfindingFrameData.GridResolution);
+			if (minorX == PathfindingFrameData.Grid0Offset)
 			{
-				num++;
-				num3 = -PathfindingFrameData.GridResolution / 2;
+				majorX++;
+				minorX = -PathfindingFrameData.Grid0Offset;
 			}
-			if (num4 == PathfindingFrameData.GridResolution / 2)
+			if (minorY == PathfindingFrameData.Grid0Offset)
 			{
-				num2++;
-				num4 = -PathfindingFrameData.GridResolution / 2;
+				majorY++;
+				minorY = -PathfindingFrameData.Grid0Offset;
 			}
-			return new GridCoord(num, num2, num3, num4);
+			return new GridCoord(majorX, majorY, minorX, minorY);
 		}
 
 		public PathfindingGridNode GetNode(Vector3 worldPosition)
