@@ -26,7 +26,7 @@ namespace SeltaVel.Pathfinding.Grids
 
 		public static float TurningCircleToStepSizeInMetres(float n)
 		{
-			return (float) TurningCircleToGridElements(n) * PathfindingFrameData.GridSampleSize;
+			return TurningCircleToGridElements(n) * PathfindingFrameData.GridSampleSize;
 		}
 
 		private PathfindingGridManager()

@@ -66,17 +66,17 @@ namespace SeltaVel.Pathfinding.Grids
 		public float GetWidthBerthTerrainAltitude(PathfindingFrameData data, PathfindingGridNode.TerrainAltitudeType type)
 		{
 			// Samples the four corners six cells away, 60 units, along with the cell itself.
-			int num = 6;
+			int berthInCells = 6;
 			// Sea travel takes the highest nearby ground and land travel the lowest, so the berth
 			// is judged by its worst point.
 			if (type == PathfindingGridNode.TerrainAltitudeType.MaxForSeaTravel)
 			{
 				if (this.WideTerrainAltitdeMax == -10000f)
 				{
-					float terrainAltitude = data.GetNode(this.TotalGridX - num, this.TotalGridY - num).TerrainAltitude;
-					float terrainAltitude2 = data.GetNode(this.TotalGridX - num, this.TotalGridY + num).TerrainAltitude;
-					float terrainAltitude3 = data.GetNode(this.TotalGridX + num, this.TotalGridY - num).TerrainAltitude;
-					float terrainAltitude4 = data.GetNode(this.TotalGridX + num, this.TotalGridY + num).TerrainAltitude;
+					float terrainAltitude = data.GetNode(this.TotalGridX - berthInCells, this.TotalGridY - berthInCells).TerrainAltitude;
+					float terrainAltitude2 = data.GetNode(this.TotalGridX - berthInCells, this.TotalGridY + berthInCells).TerrainAltitude;
+					float terrainAltitude3 = data.GetNode(this.TotalGridX + berthInCells, this.TotalGridY - berthInCells).TerrainAltitude;
+					float terrainAltitude4 = data.GetNode(this.TotalGridX + berthInCells, this.TotalGridY + berthInCells).TerrainAltitude;
 					this.WideTerrainAltitdeMax = Mathf.Max(new float[]
 					{
 						this.TerrainAltitude,
@@ -90,10 +90,10 @@ namespace SeltaVel.Pathfinding.Grids
 			}
 			if (this.WideTerrainAltitudeMin == -10000f)
 			{
-				float terrainAltitude5 = data.GetNode(this.TotalGridX - num, this.TotalGridY - num).TerrainAltitude;
-				float terrainAltitude6 = data.GetNode(this.TotalGridX - num, this.TotalGridY + num).TerrainAltitude;
-				float terrainAltitude7 = data.GetNode(this.TotalGridX + num, this.TotalGridY - num).TerrainAltitude;
-				float terrainAltitude8 = data.GetNode(this.TotalGridX + num, this.TotalGridY + num).TerrainAltitude;
+				float terrainAltitude5 = data.GetNode(this.TotalGridX - berthInCells, this.TotalGridY - berthInCells).TerrainAltitude;
+				float terrainAltitude6 = data.GetNode(this.TotalGridX - berthInCells, this.TotalGridY + berthInCells).TerrainAltitude;
+				float terrainAltitude7 = data.GetNode(this.TotalGridX + berthInCells, this.TotalGridY - berthInCells).TerrainAltitude;
+				float terrainAltitude8 = data.GetNode(this.TotalGridX + berthInCells, this.TotalGridY + berthInCells).TerrainAltitude;
 				this.WideTerrainAltitudeMin = Mathf.Min(new float[]
 				{
 					this.TerrainAltitude,
@@ -137,7 +137,7 @@ namespace SeltaVel.Pathfinding.Grids
 		{
 			get
 			{
-				return (float)this.XCoordOfGrid * PathfindingFrameData.GridSize + PathfindingFrameData.GridSampleSize * (float)this.XGridCoord;
+				return this.XCoordOfGrid * PathfindingFrameData.GridSize + PathfindingFrameData.GridSampleSize * this.XGridCoord;
 			}
 		}
 
@@ -145,7 +145,7 @@ namespace SeltaVel.Pathfinding.Grids
 		{
 			get
 			{
-				return (float)this.YCoordOfGrid * PathfindingFrameData.GridSize + PathfindingFrameData.GridSampleSize * (float)this.YGridCoord;
+				return this.YCoordOfGrid * PathfindingFrameData.GridSize + PathfindingFrameData.GridSampleSize * this.YGridCoord;
 			}
 		}
 
@@ -169,7 +169,7 @@ namespace SeltaVel.Pathfinding.Grids
 		{
 			if (ReferenceEquals(frame, null))
 			{
-				return new Vector3d((double)this.WorldX, 0.0, (double)this.WorldZ);
+				return new Vector3d(this.WorldX, 0.0, this.WorldZ);
 			}
 			return frame.FramePositionToUniversalPosition(new Vector3(this.WorldX, 0f, this.WorldZ));
 		}
