@@ -46,11 +46,11 @@ namespace SeltaVel.Pathfinding.Agents
 			return _distanceModifier;
 		}
 
-		private static float GetModifierForDistance(NavSolution sol, int v1, int v2)
+		private static float GetModifierForDistance(NavSolution sol, int dx, int dy)
 		{
 			// Product of the two clamped axis ratios; offset (2,1) with radii (4,4) gives
 			// 1-0.5*0.25=0.875.
-			float value = Mathf.Clamp(Mathf.Abs((float)v1) / sol.xRadiusFor0, 0f, 1f) * Mathf.Clamp(Mathf.Abs((float)v2) / sol.yRadiusFor0, 0f, 1f);
+			float value = Mathf.Clamp(Mathf.Abs((float)dx) / sol.xRadiusFor0, 0f, 1f) * Mathf.Clamp(Mathf.Abs((float)dy) / sol.yRadiusFor0, 0f, 1f);
 
 			return 1f - value;
 		}
@@ -59,14 +59,14 @@ namespace SeltaVel.Pathfinding.Agents
 		/// Only replaces a stale record; a current one is kept even if the new data is nearer or
 		/// sooner.
 		/// </summary>
-		public void UpdateIfBetter(NavSolution sol, int v1, int v2, float eta)
+		public void UpdateIfBetter(NavSolution sol, int dx, int dy, float eta)
 		{
 			if (Solution.OutOfDate)
 			{
-				xRelativeToSolution = v1;
-				yRelativeToSolution = v2;
+				xRelativeToSolution = dx;
+				yRelativeToSolution = dy;
 				Solution = sol;
-				_distanceModifier = GetModifierForDistance(sol, v1, v2);
+				_distanceModifier = GetModifierForDistance(sol, dx, dy);
 				Eta = eta;
 			}
 		}

@@ -66,10 +66,10 @@ namespace SeltaVel.Pathfinding.Agents
 			{
 				return 0;
 			}
-			int num = ReferenceCount;
-			float num2 = 0f;
+			int count = ReferenceCount;
+			float total = 0f;
 
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < count; i++)
 			{
 				NavSolutionReference navSolutionReference = AllReferences[i];
 
@@ -79,7 +79,7 @@ namespace SeltaVel.Pathfinding.Agents
 					// visit the moved entry.
 					AllReferences.RemoveAt(i);
 					i--;
-					num--;
+					count--;
 				}
 				else if (navSolutionReference.Solution.NavAgent.Identifier != identifier)
 				{
@@ -88,18 +88,18 @@ namespace SeltaVel.Pathfinding.Agents
 					{
 						continue;
 					}
-					float twopoints = Mathf.Abs(navSolutionReference.Eta - eta);
+					float etaGap = Mathf.Abs(navSolutionReference.Eta - eta);
 					// Eta gaps up to 20 weigh 1000, falling linearly to 0 at 60; a gap of 40
 					// weighs 500.
-					float num3 = Interp.TwoPointsClamped(20f, 60f, 1000f, 0f, twopoints);
-					num3 *= navSolutionReference.GetModifierForDirection(direction);
-					num3 *= navSolutionReference.GetModifierForDistance();
-					num2 += num3;
+					float weight = Interp.TwoPointsClamped(20f, 60f, 1000f, 0f, etaGap);
+					weight *= navSolutionReference.GetModifierForDirection(direction);
+					weight *= navSolutionReference.GetModifierForDistance();
+					total += weight;
 				}
 			}
 
 			// Truncates toward zero, so a total below 1 reports no interference.
-			return (int)num2;
+			return (int)total;
 		}
 
 		public List<NavSolutionReference> AllReferences = new List<NavSolutionReference>();
