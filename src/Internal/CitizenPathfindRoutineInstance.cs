@@ -30,7 +30,7 @@ namespace SeltaVel.Pathfinding.Internal
 			this._open.Reset();
 			this._completion.Reset();
 			this.IsRunning = true;
-			this.AddOpen(startLocalPosition.x, startLocalPosition.y, startLocalPosition.z, (float) this.Heuristic(startLocalPosition.x, startLocalPosition.y, startLocalPosition.z));
+			this.AddOpen(startLocalPosition.x, startLocalPosition.y, startLocalPosition.z, this.Heuristic(startLocalPosition.x, startLocalPosition.y, startLocalPosition.z));
 		}
 
 		public bool FixedUpdate()
@@ -117,12 +117,12 @@ namespace SeltaVel.Pathfinding.Internal
 			if (nodeStatus != NodeStatus.Closed)
 			{
 				IMovementOptions movementOptions = this.Current.Construct.CheckLocation(x, y, z, dir);
-				int num = movementOptions.Cost(true, false);
+				int moveCost = movementOptions.Cost(true, false);
 				// Entering the goal cell is always priced at 10, whatever the movement options
 				// report, so the goal is never priced out of reach.
 				if (this.B.x == x && this.B.y == y && this.B.z == z)
 				{
-					num = 10;
+					moveCost = 10;
 				}
 				if (nodeStatus != NodeStatus.Open)
 				{
@@ -133,7 +133,7 @@ namespace SeltaVel.Pathfinding.Internal
 					ConstructableNode constructableNode = this._nodes.Read(x, y, z);
 					// Re-parents an open node only if reaching it through N is strictly cheaper;
 					// ties keep the existing parent.
-					if (constructableNode.TotalCostSoFar > N.TotalCostSoFar + num)
+					if (constructableNode.TotalCostSoFar > N.TotalCostSoFar + moveCost)
 					{
 						this.AddOpen(x, y, z, movementOptions, N, constructableNode);
 					}
@@ -165,14 +165,14 @@ namespace SeltaVel.Pathfinding.Internal
 			// empty list.
 			if (parent != null)
 			{
-				bool flag = true;
-				while (flag)
+				bool more = true;
+				while (more)
 				{
 					list.Add(parent.GenOutput(this.Current.Construct));
 					parent = parent.Parent;
 					if (parent == null)
 					{
-						flag = false;
+						more = false;
 					}
 				}
 			}
@@ -195,7 +195,7 @@ namespace SeltaVel.Pathfinding.Internal
 				this._open.RemoveNode(currentInHere);
 			}
 			int H = this.Heuristic(x, y, z);
-			ConstructableNode n = new ConstructableNode(x, y, z, movementDescription, (float) H, parent);
+			ConstructableNode n = new ConstructableNode(x, y, z, movementDescription, H, parent);
 			this._open.AddNewOpenNode(n);
 			this._nodes.Write(x, y, z, n);
 			this.AssessClosure(n);
@@ -205,12 +205,12 @@ namespace SeltaVel.Pathfinding.Internal
 		{
 			// Manhattan distance in cells; zero marks the goal, and the smallest value picks the
 			// fallback node.
-			int num = Mathf.Abs(m.X - this.B.x) + Mathf.Abs(m.Y - this.B.y) + Mathf.Abs(m.Z - this.B.z);
-			if (num == 0)
+			int distance = Mathf.Abs(m.X - this.B.x) + Mathf.Abs(m.Y - this.B.y) + Mathf.Abs(m.Z - this.B.z);
+			if (distance == 0)
 			{
 				this._completion.GoalAchieved(m);
 			}
-			this._completion.RootOutBestNode(m, num);
+			this._completion.RootOutBestNode(m, distance);
 		}
 
 		private void AddOpen(int x, int y, int z, float H)
@@ -225,7 +225,7 @@ namespace SeltaVel.Pathfinding.Internal
 		{
 			// Horizontal cells weigh 16 and vertical 20; for example, 3 across, 2 forward and 1 up
 			// gives 5*16+20 = 100.
-			return (Mathf.Abs(this.B.x - x) + Mathf.Abs(this.B.z - z)) * 16 + Mathf.Abs(this.B.y - y) * 20;
+			return (Mathf.Abs(this.B.x - x) + Mathf.Abs(this.B.z - z)) * (int)PathfindType.LateralHeuristic + Mathf.Abs(this.B.y - y) * (int)PathfindType.VerticalHeuristic;
 		}
 
 		private IOpenNodeList<ConstructableNode> _open = new OpenNodeList<ConstructableNode, int>();
