@@ -134,7 +134,7 @@ namespace SeltaVel.Pathfinding.Internal
 			TNode result = _closestNodeSoFar;
 			// For example, a goal reached in 20 steps with conversion 5 scores 20*5*0.6*0.8 = 48,
 			// and is used only if the closest score is above 48.
-			if (GetStatus() == PathfindCompletionStatus.AchievedGoal && _goalNode.StepsInChain * StepsInChainToDistance * _favouritismForActualPaths * 0.8f < (float)_closestNodeDistance)
+			if (GetStatus() == PathfindCompletionStatus.AchievedGoal && _goalNode.StepsInChain * StepsInChainToDistance * _favouritismForActualPaths * 0.8f < _closestNodeDistance)
 			{
 				result = _goalNode;
 			}
@@ -144,7 +144,7 @@ namespace SeltaVel.Pathfinding.Internal
 		public override void RootOutBestNode(TNode node, int distance)
 		{
 			// For example, distance 10 after 4 steps with conversion 5 becomes 10 + 4*5*0.6 = 22.
-			distance = (int)((float)distance + node.StepsInChain * StepsInChainToDistance * _favouritismForActualPaths);
+			distance = (int)(distance + node.StepsInChain * StepsInChainToDistance * _favouritismForActualPaths);
 			if (distance < _closestNodeDistance)
 			{
 				_closestNodeDistance = distance;
