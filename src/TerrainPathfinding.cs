@@ -212,8 +212,7 @@ namespace SeltaVel.Pathfinding
             }
             else
             {
-                bool gotSomething = false;
-                gotSomething = RequestPool.SelectNew();
+                bool gotSomething = RequestPool.SelectNew();
 
                 if (gotSomething)
                 {
@@ -236,8 +235,7 @@ namespace SeltaVel.Pathfinding
             }
             else
             {
-                bool gotSomething = false;
-                gotSomething = RequestPool.SelectNew();
+                bool gotSomething = RequestPool.SelectNew();
 
                 if (gotSomething)
                 {
@@ -451,16 +449,16 @@ namespace SeltaVel.Pathfinding
                 cost += extraReverseCost * RequestPool.CopyOfCurrent.StepSize;
             }
             
-            PathfindingGridNode B = _frameGridData.GetNode(x, y);
+            PathfindingGridNode neighbour = _frameGridData.GetNode(x, y);
 
-            if (!B.GetClosed(Iteration))
+            if (!neighbour.GetClosed(Iteration))
             {
                 if (RequestPool.CopyOfCurrent.CollisionAvoidSettings != CollisionAvoidType.None)
                 {
-                    cost += _frameGridData.DetermineNavInterference(B, N.ETA(RequestPool.CopyOfCurrent.Speed, out var curv), direction, RequestPool.CopyOfCurrent.StepSize, RequestPool.CopyOfCurrent.NavAgent.Identifier, RequestPool.CopyOfCurrent.CollisionAvoidSettings == CollisionAvoidType.Nice, RequestPool.CopyOfCurrent.NavAgent.TeamReturn.Team);
+                    cost += _frameGridData.DetermineNavInterference(neighbour, N.ETA(RequestPool.CopyOfCurrent.Speed, out _), direction, RequestPool.CopyOfCurrent.StepSize, RequestPool.CopyOfCurrent.NavAgent.Identifier, RequestPool.CopyOfCurrent.CollisionAvoidSettings == CollisionAvoidType.Nice, RequestPool.CopyOfCurrent.NavAgent.TeamReturn.Team);
                 } 
                 
-                cost += HandleTerrain(B, out var disallowed);
+                cost += HandleTerrain(neighbour, out var disallowed);
 
                 // A disallowed cell is only entered from a node that is itself disallowed, so a
                 // search that started in bad terrain can still leave it.
@@ -469,23 +467,23 @@ namespace SeltaVel.Pathfinding
                     return;
                 }
                 
-                if (B.GetOpen(Iteration))
+                if (neighbour.GetOpen(Iteration))
                 {
                     //The node is already in the open list
-                    TerrainNode OpenedNode = B.TerrainNode;
+                    TerrainNode OpenedNode = neighbour.TerrainNode;
                     // Replaces an open node only when the new path is strictly cheaper; ties keep
                     // the first parent.
                     if (OpenedNode.TotalCostSoFar > N.TotalCostSoFar + cost)
                     {  
                         //Closer path to our node -> update parent and costs
                         _open.RemoveNode(OpenedNode);
-                        AddOpen(B, distance, cost, CalcHeuristic(B, inReverse), N, direction, inReverse, disallowed);
+                        AddOpen(neighbour, distance, cost, CalcHeuristic(neighbour, inReverse), N, direction, inReverse, disallowed);
                     }
                 }
                 else
                 {
                     //New node -> add to open list
-                    AddOpen(B, distance, cost, CalcHeuristic(B, inReverse), N, direction, inReverse, disallowed);
+                    AddOpen(neighbour, distance, cost, CalcHeuristic(neighbour, inReverse), N, direction, inReverse, disallowed);
                 }
             }
         }
@@ -644,28 +642,28 @@ namespace SeltaVel.Pathfinding
             //Go through each node in the chain
             TerrainNode node = nodeToStartOn;
             // Each node is joined to the node visited before it; the first node has nothing to
-            // join, so b skips it.
-            int currentX2 = -1; int currentY2 = -1; float currentETA2 = -1;
-            bool b = false;
+            // join, so hasPrevious skips it.
+            int previousX = -1; int previousY = -1; float previousEta = -1;
+            bool hasPrevious = false;
             while (node != null)
             {
                 int destinationX = node.GridNode.TotalGridX;
                 int destinationY = node.GridNode.TotalGridY;
 
-                float ETAFinding = node.ETA(RequestPool.CopyOfCurrent.Speed, out var dirFinishing);
+                float eta = node.ETA(RequestPool.CopyOfCurrent.Speed, out var futureTime);
 
-                if (b)
+                if (hasPrevious)
                 {
-                    if (dirFinishing < 90) //This stops it from potentially crossing walls with diagonals.
+                    if (futureTime < 90) //This stops it from potentially crossing walls with diagonals.
                     {
-                        _frameGridData.SetNavSolutionBetweenTwoPoints(_hashingSet, destinationX, destinationY, currentX2, currentY2, nS, w, w, ETAFinding, currentETA2);
+                        _frameGridData.SetNavSolutionBetweenTwoPoints(_hashingSet, destinationX, destinationY, previousX, previousY, nS, w, w, eta, previousEta);
                     }
                 }
 
                 node = node.Parent; //Next in the chain
 
-                b = true;
-                currentX2 = destinationX; currentY2 = destinationY; currentETA2 = ETAFinding;
+                hasPrevious = true;
+                previousX = destinationX; previousY = destinationY; previousEta = eta;
             }
         }
 
