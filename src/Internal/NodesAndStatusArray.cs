@@ -56,14 +56,14 @@ namespace SeltaVel.Pathfinding.Internal
             ClampX(ref x);
             ClampY(ref y);
             
-            var q = _statusArray[x, y];
+            var status = _statusArray[x, y];
 
-            if (q == _iteration * 2 - 1)
+            if (status == _iteration * 2 - 1)
             {
                 return NodeStatus.Open;
             }
 
-            if (q == _iteration * 2)
+            if (status == _iteration * 2)
             {
                 return NodeStatus.Closed;
             }
@@ -112,8 +112,8 @@ namespace SeltaVel.Pathfinding.Internal
         
         public NodesAndStatusArray3d()
         {
-            _statusArray = new SeltaVel.Core.Collections.Arrays.ThreeDDictionary<int>(32);
-            _nodeArray = new SeltaVel.Core.Collections.Arrays.ThreeDDictionary<T>(32);
+            _statusArray = new ThreeDDictionary<int>(32);
+            _nodeArray = new ThreeDDictionary<T>(32);
         }
 
         public void Next()
@@ -124,14 +124,14 @@ namespace SeltaVel.Pathfinding.Internal
 
         public NodeStatus GetStatus(int x, int y, int z)
         {
-            var q = _statusArray.Read(x, y, z);
+            var status = _statusArray.Read(x, y, z);
 
-            if (q == _iteration * 2 - 1)
+            if (status == _iteration * 2 - 1)
             {
                 return NodeStatus.Open;
             }
 
-            if (q == _iteration * 2)
+            if (status == _iteration * 2)
             {
                 return NodeStatus.Closed;
             }
