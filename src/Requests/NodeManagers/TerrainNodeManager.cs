@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace SeltaVel.Pathfinding.Requests.NodeManagers
 {
-    public partial class TerrainNodeManager : NodeManager<TerrainNodeExternal, TerrainPathfindRequest>
+    public class TerrainNodeManager : NodeManager<TerrainNodeExternal, TerrainPathfindRequest>
     {
         /// <summary>
         /// Reuse a stored route only if it reached the goal and the request still has the same goals,
